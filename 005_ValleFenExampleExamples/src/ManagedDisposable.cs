@@ -1,0 +1,8 @@
+using ValleFen.Core;
+
+namespace ValleFen.Example.Examples
+{
+    public class ManagedDisposable : DisposableObject
+    {
+    }
+}

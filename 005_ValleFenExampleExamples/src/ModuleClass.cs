@@ -1,0 +1,7 @@
+namespace ValleFen.Example.Examples
+{
+    public class ModuleClass : IModuleInterface
+    {
+        
+    }
+}

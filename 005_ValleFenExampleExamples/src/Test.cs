@@ -1,0 +1,14 @@
+using System;
+
+namespace ValleFen.Example.Examples
+{
+    public class Test : ITest
+    {
+        public Test()
+        {
+            this.Id = Guid.NewGuid();
+        }
+
+        public Guid Id { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace ValleFenMvcApplication.Models.Interface
+{
+	public interface IRequestScopeService
+	{
+		Guid GetId();
+	}
+}

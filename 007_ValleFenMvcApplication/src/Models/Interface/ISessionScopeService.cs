@@ -1,0 +1,8 @@
+namespace ValleFenMvcApplication.Models.Interface
+{
+	public interface ISessionScopeService
+	{
+		int GetSessionCount();
+		int GetCurrentSessionNumber();
+	}
+}
