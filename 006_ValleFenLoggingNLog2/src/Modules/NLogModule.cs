@@ -3,7 +3,6 @@ using ValleFen.Interface.Infrastructure;
 using ValleFen.Interface.Modules;
 using ValleFen.Logging.Infrastructure;
 using ValleFen.Logging.Interface.Components;
-using ValleFen.Logging.Interface.Modules;
 using ValleFen.Logging.Modules;
 using ValleFen.Logging.NLog2.Components;
 

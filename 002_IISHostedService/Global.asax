@@ -1,0 +1,1 @@
+<%@ Application Inherits="IISHostedService.Global" Language="C#" %>

@@ -1,0 +1,11 @@
+using System;
+
+namespace ValleFen.Interface
+{
+    public interface IManagedScope : IDisposable
+    {
+        T Get<T>();
+
+        object Resolve(IBindingContext context);
+    }
+}

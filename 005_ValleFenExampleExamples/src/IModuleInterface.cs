@@ -1,0 +1,6 @@
+namespace ValleFen.Example.Examples
+{
+    public interface IModuleInterface
+    {
+    }
+}

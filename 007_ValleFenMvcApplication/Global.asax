@@ -1,0 +1,1 @@
+<%@ Application Inherits="ValleFenMvcApplication.MvcApplication" Language="C#" %>

@@ -1,0 +1,1 @@
+<%@ Application Inherits="WebTestCaptcha.MvcApplication" Language="C#" %>
