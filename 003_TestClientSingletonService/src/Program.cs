@@ -9,7 +9,10 @@ namespace TestClient
         {
             var client = new SingletonServiceClient();
             for (var i = 0; i < 2; i++)
+            {
                 Console.WriteLine(client.GetServiceMessage());
+            }
+
             client.Close();
         }
     }
