@@ -63,7 +63,12 @@ namespace ValleFen.Wcf
             var injector = _configuration.Injector;
             var instance = injector.Resolve(new Core.BindingContext(_serviceType, null, injector));
 
-            OperationScope.Current.Instance = instance;
+            var operationScope = OperationScope.Current;
+            if (operationScope != null)
+            {
+                operationScope.Instance = instance;
+            }
+
             return instance;
         }
 

@@ -24,7 +24,7 @@ namespace ValleFen.Wcf
             if (withCallContext)
             {
                 // The context of the call in progress, for the objects that a call creates.
-                injector.Bind<OperationContext>().ToMethod(context => OperationContext.Current);
+                injector.Bind<OperationContext>().ToMethod(context => OperationContext.Current).InTransientScope();
             }
         }
 

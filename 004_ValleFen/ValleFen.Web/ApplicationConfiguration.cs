@@ -15,7 +15,9 @@ namespace ValleFen.Web
 
         public IApplicationConfiguration WithHttpConfiguration()
         {
-            Injector.Bind<HttpContextBase>().ToMethod(context => new HttpContextWrapper(HttpContext.Current));
+            Injector.Bind<HttpContextBase>()
+                .ToMethod(context => new HttpContextWrapper(HttpContext.Current))
+                .InTransientScope();
             return this;
         }
     }
