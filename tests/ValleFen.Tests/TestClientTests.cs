@@ -1,5 +1,7 @@
+using System;
+using System.Diagnostics;
+using System.IO;
 using System.ServiceModel;
-using TestClient.SingletonService;
 using Xunit;
 
 namespace ValleFen.Tests
@@ -7,18 +9,28 @@ namespace ValleFen.Tests
     public class TestClientTests
     {
         [Fact]
-        public void SingletonServiceCountsCallsOfTheClient()
+        public void TestClientPrintsTheMessagesOfTheOneServiceInstance()
         {
-            const string address = "http://127.0.0.1:8743/SingletonService";
             using (var host = new ServiceHost(new SingletonServiceStub.SingletonService()))
             {
-                host.AddServiceEndpoint(typeof(SingletonServiceStub.ISingletonService), new BasicHttpBinding(), address);
+                host.AddServiceEndpoint(typeof(SingletonServiceStub.ISingletonService), new BasicHttpBinding(),
+                    "http://127.0.0.1:8733/SingletonService");
                 host.Open();
-                var client = new SingletonServiceClient(new BasicHttpBinding(), new EndpointAddress(address));
-                var first = client.GetServiceMessage();
-                var second = client.GetServiceMessage();
-                client.Close();
-                Assert.NotEqual(first, second);
+
+                var start = new ProcessStartInfo("mono", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "TestClient.exe"))
+                {
+                    UseShellExecute = false,
+                    RedirectStandardOutput = true
+                };
+                using (var process = Process.Start(start))
+                {
+                    var lines = process.StandardOutput.ReadToEnd().Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
+                    process.WaitForExit();
+
+                    Assert.Equal(0, process.ExitCode);
+                    Assert.Equal(2, lines.Length);
+                    Assert.NotEqual(lines[0], lines[1]);
+                }
             }
         }
     }
