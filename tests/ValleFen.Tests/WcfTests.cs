@@ -163,6 +163,7 @@ namespace ValleFen.Tests
                     var time = Channel<ITimeService>("http://127.0.0.1:8090/LoggingTimeService").GetUtcTime();
                     process.StandardInput.WriteLine();
                     var output = process.StandardOutput.ReadToEnd();
+                    process.WaitForExit();
 
                     Assert.Equal(DateTime.UtcNow.Day, day);
                     Assert.InRange(time, DateTime.UtcNow.AddMinutes(-1), DateTime.UtcNow);
