@@ -46,7 +46,7 @@ namespace ValleFen.Example.Examples
 
                 injector.Bind<ManagedDisposable>().ToSelf().TryDisposeObjects();
 
-                var managed = injector.Get<Managed<ManagedDisposable>>();
+                var managed = injector.Get<CustomManaged<ManagedDisposable>>();
 
                 managed.IsDisposed.ShouldBeFalse();
                 managed.Value.ShouldNotBeNull();

@@ -83,14 +83,14 @@ namespace SelfHostedService
         {
             try
             {
+                TryCloseServiceHosts();
+                _serviceHosts = null;
+
                 if (_injector != null)
                 {
                     _injector.Dispose();
                     _injector = null;
                 }
-
-                TryCloseServiceHosts();
-                _serviceHosts = null;
             }
             catch (Exception ex)
             {

@@ -49,5 +49,17 @@ namespace ValleFen.Tests
             Assert.Equal(DateTime.UtcNow.Day, service.GetDay());
             Assert.InRange(service.GetUtcTime(), DateTime.UtcNow.AddSeconds(-5), DateTime.UtcNow);
         }
+
+        [Fact]
+        public void AuthServiceAcceptsOnlyItsOwnUser()
+        {
+            var service = new DefaultAuthService("admin", "secret");
+
+            Assert.True(service.IsValidUser("admin", "secret"));
+            Assert.False(service.IsValidUser("admin", "wrong"));
+            Assert.False(service.IsValidUser("other", "secret"));
+            Assert.False(service.IsValidUser("", ""));
+            Assert.False(new DefaultAuthService(null, null).IsValidUser(null, null));
+        }
     }
 }
