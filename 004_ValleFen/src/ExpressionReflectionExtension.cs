@@ -303,7 +303,7 @@ namespace ValleFen
             Expression.Assign(variableReturn, Expression.Default(variableReturn.Type));
 
             var variable = Expression.Variable(type);
-            var instanceParameters = info.GetParameters().Select(info1 => Expression.Parameter(info1.ParameterType)).ToArray();
+            var instanceParameters = info.GetParameters().Select(parameter => Expression.Parameter(parameter.ParameterType)).ToArray();
 
             Expression expressionCall = Expression.Call(variable, info, instanceParameters);
 

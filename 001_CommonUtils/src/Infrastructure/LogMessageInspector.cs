@@ -26,8 +26,7 @@ namespace CommonUtils.Infrastructure {
 		/// </summary>
 		public object AfterReceiveRequest(
 			ref Message request, IClientChannel channel, InstanceContext instanceContext) {
-			bool isEmpty = request.IsEmpty;
-			if (isEmpty) {
+			if (request.IsEmpty) {
 				return null;
 			}
 
@@ -45,8 +44,7 @@ namespace CommonUtils.Infrastructure {
 		/// Логирует отправленный ответ.
 		/// </summary>
 		public void BeforeSendReply(ref Message reply, object correlationState) {
-			bool isEmpty = reply.IsEmpty;
-			if (isEmpty) {
+			if (reply.IsEmpty) {
 				return;
 			}
 

@@ -23,8 +23,7 @@ namespace SelfHostedService.Service
                     message.WriteMessage(w);
                     w.Flush();
                     ms.Position = 0;
-                    var doc1 = XDocument.Load(ms);
-                    return doc1;
+                    return XDocument.Load(ms);
                 }
             }
         }
